@@ -375,4 +375,16 @@ internal static partial class Module1
 			*rc = 1;
 		}
 	}
+
+	/// <summary>
+	/// Writes text into the caller's fixed-length buffer of len bytes, one byte a character, cut at
+	/// len and filled with blanks after it.
+	/// </summary>
+	internal static unsafe void CopyStringToCharP(string text, sbyte* buffer, int len)
+	{
+		for (int i = 0; i < len; i++)
+		{
+			buffer[i] = (sbyte)(i < text.Length ? text[i] : ' ');
+		}
+	}
 }
