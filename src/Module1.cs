@@ -46,9 +46,6 @@ internal static partial class Module1
 	/// </summary>
 	internal static unsafe void C_GETERRORNO(int* nErrorNo, sbyte* lpszErrorMessage, int* rc, int len)
 	{
-		DHI.Mike1D.Generic.IDiagnosticItems val = null;
-		DHI.Mike1D.Generic.IDiagnosticItem val2 = null;
-		string text = null;
 		if (StructureContainer.GetInstance() == null)
 		{
 			*rc = -2147024890;
@@ -56,11 +53,8 @@ internal static partial class Module1
 		}
 		try
 		{
-			val = StructureContainer.Diagnostics.ErrorsRecursive;
-			val2 = val[*nErrorNo - 1];
-			text = val2.Message;
 			// The message is written into the caller's buffer of len bytes.
-			CopyStringToCharP(text, lpszErrorMessage, len);
+			CopyStringToCharP(StructureContainer.Diagnostics.ErrorsRecursive[*nErrorNo - 1].Message, lpszErrorMessage, len);
 			*rc = 0;
 		}
 		catch (Exception)
@@ -109,9 +103,6 @@ internal static partial class Module1
 
 	internal static unsafe void C_GETWARNINGNO(int* nWarningNo, sbyte* lpszWarningMessage, int* rc, int len)
 	{
-		DHI.Mike1D.Generic.IDiagnosticItems val = null;
-		DHI.Mike1D.Generic.IDiagnosticItem val2 = null;
-		string text = null;
 		if (StructureContainer.GetInstance() == null)
 		{
 			*rc = -2147024890;
@@ -119,10 +110,7 @@ internal static partial class Module1
 		}
 		try
 		{
-			val = StructureContainer.Diagnostics.WarningsRecursive;
-			val2 = val[*nWarningNo - 1];
-			text = val2.Message;
-			CopyStringToCharP(text, lpszWarningMessage, len);
+			CopyStringToCharP(StructureContainer.Diagnostics.WarningsRecursive[*nWarningNo - 1].Message, lpszWarningMessage, len);
 			*rc = 0;
 		}
 		catch (Exception)
@@ -165,9 +153,6 @@ internal static partial class Module1
 
 	internal static unsafe void C_GETHINTNO(int* nHintNo, sbyte* lpszHintMessage, int* rc, int len)
 	{
-		DHI.Mike1D.Generic.IDiagnosticItems val = null;
-		DHI.Mike1D.Generic.IDiagnosticItem val2 = null;
-		string text = null;
 		if (StructureContainer.GetInstance() == null)
 		{
 			*rc = -2147024890;
@@ -175,10 +160,7 @@ internal static partial class Module1
 		}
 		try
 		{
-			val = StructureContainer.Diagnostics.HintsRecursive;
-			val2 = val[*nHintNo - 1];
-			text = val2.Message;
-			CopyStringToCharP(text, lpszHintMessage, len);
+			CopyStringToCharP(StructureContainer.Diagnostics.HintsRecursive[*nHintNo - 1].Message, lpszHintMessage, len);
 			*rc = 0;
 		}
 		catch (Exception)
