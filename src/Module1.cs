@@ -1,4 +1,6 @@
 using System;
+using DHI.Mike1D.Generic;
+using DHI.Mike1D.StructureModule;
 
 internal static partial class Module1
 {
@@ -231,13 +233,13 @@ internal static partial class Module1
 		{
 			// Only locations that implement ITwoDLocation have points; any other location type
 			// returns status 1 without writing the count.
-			DHI.Mike1D.Generic.ITwoDLocation val2 = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1].Location as DHI.Mike1D.Generic.ITwoDLocation;
-			if (val2 == null)
+			ITwoDLocation location = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1].Location as ITwoDLocation;
+			if (location == null)
 			{
 				*rc = 1;
 				return;
 			}
-			*nPointCount = val2.Points.Count;
+			*nPointCount = location.Points.Count;
 			*rc = 0;
 		}
 		catch (Exception)
@@ -258,8 +260,8 @@ internal static partial class Module1
 		}
 		try
 		{
-			DHI.Mike1D.StructureModule.ICompositStructure val = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
-			*dLowestOpening = val.InvertLevelDownstream;
+			ICompositStructure composite = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
+			*dLowestOpening = composite.InvertLevelDownstream;
 			*rc = 0;
 		}
 		catch (Exception)
@@ -277,8 +279,8 @@ internal static partial class Module1
 		}
 		try
 		{
-			DHI.Mike1D.StructureModule.ICompositStructure val = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
-			*dLowestOpening = val.InvertLevelUpstream;
+			ICompositStructure composite = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
+			*dLowestOpening = composite.InvertLevelUpstream;
 			*rc = 0;
 		}
 		catch (Exception)
@@ -300,11 +302,11 @@ internal static partial class Module1
 		}
 		try
 		{
-			DHI.Mike1D.StructureModule.ICompositStructure val = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
-			val.SetWaterLevels(*dUpstreamH, *dDownStreamH);
-			*pdQ = val.Discharge;
-			*pdDqDhus = val.dDischargedUpStreamWaterLevel;
-			*pdDqDhs = val.dDischargedDownStreamWaterLevel;
+			ICompositStructure composite = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
+			composite.SetWaterLevels(*dUpstreamH, *dDownStreamH);
+			*pdQ = composite.Discharge;
+			*pdDqDhus = composite.dDischargedUpStreamWaterLevel;
+			*pdDqDhs = composite.dDischargedDownStreamWaterLevel;
 			*rc = 0;
 		}
 		catch (Exception)
@@ -322,8 +324,8 @@ internal static partial class Module1
 		}
 		try
 		{
-			DHI.Mike1D.StructureModule.ICompositStructure val = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
-			*pnStructureCount = val.Structures.Count;
+			ICompositStructure composite = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1];
+			*pnStructureCount = composite.Structures.Count;
 			*rc = 0;
 		}
 		catch (Exception)
@@ -346,10 +348,10 @@ internal static partial class Module1
 		}
 		try
 		{
-			DHI.Mike1D.StructureModule.IStructure val2 = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1].Structures[*nStructureNo - 1];
-			*pdQ = val2.Discharge;
-			*pdDqDhus = val2.dDischargedUpStreamWaterLevel;
-			*pdDqDhs = val2.dDischargedDownStreamWaterLevel;
+			IStructure structure = StructureContainer.GetInstance().CompositStructures[*nCompositeStructureNo - 1].Structures[*nStructureNo - 1];
+			*pdQ = structure.Discharge;
+			*pdDqDhus = structure.dDischargedUpStreamWaterLevel;
+			*pdDqDhs = structure.dDischargedDownStreamWaterLevel;
 			*rc = 0;
 		}
 		catch (Exception)
