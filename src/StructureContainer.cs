@@ -16,8 +16,7 @@ public class StructureContainer
 		struct_obj = new StructureCollection();
 		if (struct_obj != null)
 		{
-			// ~(-1) is 0, the success status.
-			return ~(-1);
+			return 0;
 		}
 		return -1;
 	}
